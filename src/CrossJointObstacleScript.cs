@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class CrossJointObstacleScript : LevelObject {
+	
+	// Use this for initialization
+	override public void Start () {
+		base.Start();
+	}
+}

@@ -1,0 +1,29 @@
+using UnityEngine;
+
+public class MotoredJointObstacleScript : LevelObject {
+
+	public float speed = 0f;
+	private bool stop = false;
+	public override void Start () {
+		base.Start();
+		this.GetComponent<ChipmunkSimpleMotor>().rate = speed * Mathf.Rad2Deg;
+	}
+	
+	void Update () {
+		
+	}
+	
+	void FixedUpdate () {
+		if (stop) {
+			
+			this.rigidbody.angularVelocity = Vector3.zero;
+			this.rigidbody.velocity = Vector3.zero;
+			stop = false;
+		}
+	}
+	
+	public override void Reset () {
+		base.Reset();
+		stop = true;
+	}
+}
