@@ -357,7 +357,7 @@ public class BadBoyScript_G : MonoBehaviour
 	
 	private void Kill() 
 	{
-		BadBoyPopParticleManager.instance.EmitParticle(transform.position);
+		BubblePopParticleManager.instance.EmitParticle(transform.position);
 
 		flyingCharacterClone.position = transform.position;
 		// The clone takes the enemy's base scale multiplied by the flyingCharacter prefab's own

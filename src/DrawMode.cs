@@ -1,0 +1,6 @@
+public enum DrawMode
+{
+	None,
+	Draw,
+	Erase
+}

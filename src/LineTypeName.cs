@@ -1,0 +1,6 @@
+public enum LineTypeName
+{
+	Normal,
+	Booster,
+	Bouncer
+}
