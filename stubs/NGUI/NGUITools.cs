@@ -3,26 +3,30 @@ using UnityEngine;
 
 public static class NGUITools
 {
-    // Sets go and its whole subtree active or inactive (children first when activating, so the
-    // subtree wakes at once when go becomes active).
+    // Switching off sets go inactive. Switching on also switches on the subtree below go where
+    // none of go's children is active yet (children first, so the subtree wakes at once).
     public static void SetActive(GameObject go, bool state)
     {
         if (go == null)
         {
             return;
         }
-        if (!state)
-        {
-            go.SetActive(false);
-        }
-        for (int i = 0; i < go.transform.childCount; i++)
-        {
-            SetActive(go.transform.GetChild(i).gameObject, state);
-        }
         if (state)
         {
-            go.SetActive(true);
+            bool anyChildActive = false;
+            foreach (Transform child in go.transform)
+            {
+                anyChildActive |= child.gameObject.activeSelf;
+            }
+            if (!anyChildActive)
+            {
+                foreach (Transform child in go.transform)
+                {
+                    SetActive(child.gameObject, true);
+                }
+            }
         }
+        go.SetActive(state);
     }
 
     public static BoxCollider AddWidgetCollider(GameObject go)

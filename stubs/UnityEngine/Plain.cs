@@ -14,8 +14,8 @@ namespace UnityEngine
 
         public Vector3[] vertices { get { return (Vector3[])v.Clone(); } set { v = (Vector3[])value.Clone(); } }
         public Vector3[] normals { get { return (Vector3[])n.Clone(); } set { n = (Vector3[])value.Clone(); } }
-        public Vector2[] uv { get { return (Vector2[])t.Clone(); } set { t = (Vector2[])value.Clone(); } }
-        public int[] triangles { get { return (int[])tri.Clone(); } set { tri = (int[])value.Clone(); } }
+        public Vector2[] uv { get { return (Vector2[])t.Clone(); } set { t = value == null ? new Vector2[0] : (Vector2[])value.Clone(); } }
+        public int[] triangles { get { return (int[])tri.Clone(); } set { tri = value == null ? new int[0] : (int[])value.Clone(); } }
         public Bounds bounds { get; set; }
 
         public void Clear()
@@ -185,8 +185,11 @@ namespace UnityEngine
         public void PlayOneShot(AudioClip c) { Debug.Log("AudioSource " + name + ": play " + (c != null ? c.name : "null")); }
         public void Stop()
         {
+            if (isPlaying)
+            {
+                Debug.Log("AudioSource " + name + ": stop");
+            }
             isPlaying = false;
-            Debug.Log("AudioSource " + name + ": stop");
         }
     }
 
