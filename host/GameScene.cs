@@ -129,8 +129,9 @@ public static class GameScene
         game.failedEndScript_2 = failed.GetComponent<FailedEndScript_2>();
     }
 
-    // The sound managers the game calls; the menu's, kept across loads, destroy these duplicates.
-    static void SoundManagers()
+    // The sound managers, in every scene; the first ones, kept across loads, destroy the later
+    // scenes' duplicates.
+    public static void SoundManagers()
     {
         SoundManager sound = Make.Obj("SoundManager", null, typeof(AudioSource), typeof(SoundManager)).GetComponent<SoundManager>();
         sound.audio.loop = true;

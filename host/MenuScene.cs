@@ -14,23 +14,7 @@ public static class MenuScene
         CameraAndFader();
         Make.Obj("Languages", null, typeof(Languages));
 
-        AudioSource music = Make.Obj("SoundManager", null, typeof(AudioSource)).GetComponent<AudioSource>();
-        music.loop = true;
-        music.playOnAwake = false;
-        SoundManager sound = music.gameObject.AddComponent<SoundManager>();
-        sound.menuBackgroundMusic = new AudioClip("MenuMusic");
-        sound.badBoyPopSound = new AudioClip("BadBoyPop");
-        sound.bubblePopSound = new AudioClip("BubblePop");
-        sound.laseredWaterSound = new AudioClip("LaseredWater");
-        sound.characterEscapeSound = new AudioClip("CharacterEscape");
-        sound.bestScoreSound = new AudioClip("BestScore");
-        GameObject sound2Object = Make.Obj("SoundManager2", null, typeof(AudioSource));
-        sound2Object.GetComponent<AudioSource>().playOnAwake = false;
-        SoundManager2 sound2 = sound2Object.AddComponent<SoundManager2>();
-        sound2.squirtSound = new AudioClip("Squirt");
-        sound2.starFillSound_1 = new AudioClip("StarFill_1");
-        sound2.starFillSound_2 = new AudioClip("StarFill_2");
-        sound2.starFillSound_3 = new AudioClip("StarFill_3");
+        GameScene.SoundManagers();
 
         GameObject gui = Obj("MenuGUI", null, typeof(MenuGUIEventListener));
         gui.transform.localScale = Vector3.one * UiScale;

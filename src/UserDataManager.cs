@@ -15,7 +15,7 @@ public class UserDataManager : MonoBehaviour {
 	public static int rateUnlockedLevelIndex = 22;
 	public static int facebookUnlockedLevelIndex = 23;
 	public static int threeStarUnlockedLevelIndex = 24;
-	public static int totalPackageCount = 3;
+	public static int totalPackageCount = 4;
 	
 	public static void SaveData () {
 		
