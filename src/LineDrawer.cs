@@ -534,7 +534,7 @@ public partial class LineDrawer : MonoBehaviour
 							int lastErasedCircle = eraseRanges[eraseRangeIndex].endingCircleIndex;
 							int newLineStartPoint = lastErasedCircle + 1;
 							
-							int createdLineNewCount = createdLine.currentCircleCount - newLineStartPoint;
+							int createdLineNewCount = (eraseRangeIndex + 1 < eraseRanges.Count ? eraseRanges[eraseRangeIndex + 1].startingCircleIndex : createdLine.currentCircleCount) - newLineStartPoint;
 
 							if(createdLineNewCount == 0)
 							{

@@ -81,11 +81,11 @@ public class WaterPoolManager : MonoBehaviour
 		{
 			waterCount += liquidSpawner.startingWaterCapacity;
 		}
-		foreach (ExplodingObjectScript_G explodingObject in ExplodingObjectScript_G.instances)
+		foreach (ExplodingObjectScript_G explodingObject in FindObjectsOfType(typeof(ExplodingObjectScript_G)))
 		{
 			waterCount += explodingObject.startingWater;
 		}
-		foreach (BadBoyScript_G badBoy in BadBoyScript_G.instances)
+		foreach (BadBoyScript_G badBoy in FindObjectsOfType(typeof(BadBoyScript_G)))
 		{
 			waterCount += badBoy.startingWater;
 		}
