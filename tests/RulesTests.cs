@@ -196,14 +196,14 @@ public class RulesTests : GameTest
     {
         Level(1, 1);
         PourAndWin();
-        Level(2, 1);
-        PourAndWin();
+        Level(4, 1);
+        Run("tilt -1 -1", "touch 0 6", "wait 3", "release", "wait 8");
         int first = UserDataManager.userData.GetLevelUserData(1, 1).highScore;
-        int second = UserDataManager.userData.GetLevelUserData(2, 1).highScore;
+        int second = UserDataManager.userData.GetLevelUserData(4, 1).highScore;
         EngineHost.Reset();
         UserDataManager.userData = null;
         UserDataManager.LoadData();
-        Assert.Equal(new[] { "1-1", "2-1" }, UserDataManager.userData.levelUserDatas.Select(l => l.packageIndex + "-" + l.levelIndex));
+        Assert.Equal(new[] { "1-1", "4-1" }, UserDataManager.userData.levelUserDatas.Select(l => l.packageIndex + "-" + l.levelIndex));
         Assert.Equal(3, UserDataManager.userData.GetLevelUserData(1, 1).starCount);
         Assert.Equal(first + second, UserDataManager.CalculateTotalPoint());
         Assert.True(first > 0 && second > 0);
