@@ -91,7 +91,7 @@ public static class GameScene
         drawer.lineTypes = new LineType[tools.Length];
         for (int i = 0; i < tools.Length; i++)
         {
-            UICheckbox box = Checkbox("Pencil" + (i + 1), table, manager, tools[i] + "CheckBoxStateChange");
+            UICheckbox box = Make.Checkbox("Pencil" + (i + 1), table, manager, tools[i] + "CheckBoxStateChange", table);
             drawer.lineTypes[i] = new LineType { typeName = LineTypeName.Normal, visualMaterial = Prefabs.Mat("Line" + (i + 1)),
                 multiplier = i + 1, multiplierLabel = Label("Multiplier", box.transform, "") };
             if (i == 0)
@@ -99,7 +99,7 @@ public static class GameScene
                 drawer.lineCheckBox = box;
             }
         }
-        drawer.eraserCheckBox = Checkbox("Eraser", table, manager, "EraserCheckBoxStateChange");
+        drawer.eraserCheckBox = Make.Checkbox("Eraser", table, manager, "EraserCheckBoxStateChange", table);
         drawer.mainCamera = camera.GetComponent<Camera>();
         // Lines lie at z = -1 in front of the level; the drawing plane is levelZ + 1 = 0.
         drawer.levelZ = -1f;
@@ -146,15 +146,6 @@ public static class GameScene
         sound2.starFillSound_1 = new AudioClip("StarFill_1");
         sound2.starFillSound_2 = new AudioClip("StarFill_2");
         sound2.starFillSound_3 = new AudioClip("StarFill_3");
-    }
-
-    static UICheckbox Checkbox(string name, Transform parent, GameObject receiver, string function)
-    {
-        UICheckbox box = Make.Add<UICheckbox>(name, parent);
-        box.eventReceiver = receiver;
-        box.functionName = function;
-        box.radioButtonRoot = parent;
-        return box;
     }
 
     public static UISprite Sprite(string name, Transform parent, string sprite)

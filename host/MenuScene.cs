@@ -16,13 +16,13 @@ public static class MenuScene
 
         GameScene.SoundManagers();
 
-        GameObject gui = Obj("MenuGUI", null, typeof(MenuGUIEventListener));
+        GameObject gui = Make.Obj("MenuGUI", null, typeof(MenuGUIEventListener));
         gui.transform.localScale = Vector3.one * UiScale;
         MenuGUIEventListener menu = gui.GetComponent<MenuGUIEventListener>();
         Transform root = gui.transform;
-        MenuSceneLanguageManager texts = Obj("MenuSceneLanguageManager", null).AddComponent<MenuSceneLanguageManager>();
+        MenuSceneLanguageManager texts = Make.Obj("MenuSceneLanguageManager", null).AddComponent<MenuSceneLanguageManager>();
 
-        menu.startPanel = Obj("StartPanel", root);
+        menu.startPanel = Make.Obj("StartPanel", root);
         texts.startLabel = Label("StartLabel", menu.startPanel.transform);
 
         menu.aboutPanel = Panel("AboutPanel", root);
@@ -32,15 +32,15 @@ public static class MenuScene
         menu.settingsPanel = Panel("SettingsPanel", root);
         Transform settings = menu.settingsPanel.transform;
         texts.settingsTitleLabel = Label("TitleLabel", settings);
-        menu.soundCheckBox = Checkbox("Sound", settings, gui, "SoundOnActivate", null);
+        menu.soundCheckBox = Make.Checkbox("Sound", settings, gui, "SoundOnActivate", null);
         texts.soundLabel = Label("Label", menu.soundCheckBox.transform);
-        menu.musicCheckBox = Checkbox("Music", settings, gui, "MusicOnActivate", null);
+        menu.musicCheckBox = Make.Checkbox("Music", settings, gui, "MusicOnActivate", null);
         texts.musicLabel = Label("Label", menu.musicCheckBox.transform);
-        Transform radio = Obj("LanguageBoxes", settings).transform;
+        Transform radio = Make.Obj("LanguageBoxes", settings).transform;
         UICheckbox[] boxes = new UICheckbox[languages.Length];
         for (int i = 0; i < languages.Length; i++)
         {
-            boxes[i] = Checkbox(languages[i], radio, gui, "OnActivate" + languages[i], radio);
+            boxes[i] = Make.Checkbox(languages[i], radio, gui, "OnActivate" + languages[i], radio);
             Label("Label", boxes[i].transform).text = languages[i];
         }
         menu.englishCheckbox = boxes[0];
@@ -70,9 +70,9 @@ public static class MenuScene
         }
         Label("ScoreLabel", levels).text = "0";
         // Under a holder: a child of the panel whose name holds "Story" is taken for a story.
-        Obj("StoryButton", Obj("Buttons", levels).transform).AddComponent<StoryButtonScript>().storyRoot = levels;
+        Make.Obj("StoryButton", Make.Obj("Buttons", levels).transform).AddComponent<StoryButtonScript>().storyRoot = levels;
 
-        GameObject packages = Obj("Packages", menu.packageSelectionPanel.transform, typeof(UIPanel), typeof(UIDraggablePanel));
+        GameObject packages = Make.Obj("Packages", menu.packageSelectionPanel.transform, typeof(UIPanel), typeof(UIDraggablePanel));
         packages.GetComponent<UIPanel>().clipRange = new Vector4(0f, 0f, 1024f, 768f);
         DragPanelSnapNextScript snap = packages.AddComponent<DragPanelSnapNextScript>();
         snap.snapToObjects = new Transform[4];
@@ -93,9 +93,9 @@ public static class MenuScene
         GameObject camera = Make.Obj("Camera", null, typeof(Camera));
         camera.tag = "MainCamera";
         camera.transform.position = new Vector3(0f, 0f, -Mathf.Sqrt(3f));
-        GameObject fader = Obj("Fader", null, typeof(BlackFaderScript));
+        GameObject fader = Make.Obj("Fader", null, typeof(BlackFaderScript));
         fader.transform.localScale = Vector3.one * UiScale;
-        UISprite black = Obj("Sprite", fader.transform, typeof(UISprite), typeof(ScreenSpaceSprite)).GetComponent<UISprite>();
+        UISprite black = Make.Obj("Sprite", fader.transform, typeof(UISprite), typeof(ScreenSpaceSprite)).GetComponent<UISprite>();
         black.spriteName = "Black";
         black.color = Color.black;
         fader.GetComponent<BlackFaderScript>().blackSprite = black;
@@ -104,7 +104,7 @@ public static class MenuScene
     // A package button: its star count, or the lock with the stars still needed.
     static PackageButtonScript PackageButton(int index, Transform parent, MenuGUIEventListener menu)
     {
-        GameObject button = Obj("PackageButton_" + index, parent);
+        GameObject button = Make.Obj("PackageButton_" + index, parent);
         button.transform.localPosition = new Vector3(400f * (index - 1), 0f, 0f);
         PackageButtonScript script = button.AddComponent<PackageButtonScript>();
         script.packageIndexToLoad = index;
@@ -125,7 +125,7 @@ public static class MenuScene
     // Package_N: a draggable panel of two pages, levels 1-21 and the special levels 22-24.
     static void LevelPackage(int index, Transform parent)
     {
-        GameObject package = Obj("Package_" + index, parent, typeof(UIPanel), typeof(UIDraggablePanel), typeof(DragPanelSnapScript));
+        GameObject package = Make.Obj("Package_" + index, parent, typeof(UIPanel), typeof(UIDraggablePanel), typeof(DragPanelSnapScript));
         package.GetComponent<UIPanel>().clipRange = new Vector4(0f, 0f, 1024f, 768f);
         Transform page = null;
         for (int level = 1; level <= 24; level++)
@@ -133,10 +133,10 @@ public static class MenuScene
             int slot = level <= 21 ? level - 1 : level - 22;
             if (slot == 0)
             {
-                page = Obj("Page_" + (level == 1 ? 1 : 2), package.transform).transform;
+                page = Make.Obj("Page_" + (level == 1 ? 1 : 2), package.transform).transform;
                 page.localPosition = new Vector3(level == 1 ? 0f : 1024f, 0f, 0f);
             }
-            GameObject button = Obj("Level_" + level, page);
+            GameObject button = Make.Obj("Level_" + level, page);
             button.transform.localPosition = new Vector3(-360f + 120f * (slot % 7), 120f - 120f * (slot / 7), 0f);
             LevelButtonScript script = button.AddComponent<LevelButtonScript>();
             script.levelIndexToLoad = level;
@@ -153,50 +153,33 @@ public static class MenuScene
     // Story_N: a clipped draggable panel over a tall story picture, closed by its button or a double tap.
     static void Story(int index, Transform parent)
     {
-        GameObject story = Obj("Story_" + index, parent, typeof(UIPanel), typeof(UIDraggablePanel));
+        GameObject story = Make.Obj("Story_" + index, parent, typeof(UIPanel), typeof(UIDraggablePanel));
         UIPanel panel = story.GetComponent<UIPanel>();
         panel.clipRange = new Vector4(0f, 0f, 1024f, 768f);
         panel.clipSoftness = new Vector2(0f, 8f);
-        UITexture picture = Obj("Texture", story.transform, typeof(UITexture)).GetComponent<UITexture>();
+        UITexture picture = Make.Obj("Texture", story.transform, typeof(UITexture)).GetComponent<UITexture>();
         picture.mainTexture = new Texture2D(1024, 2048) { name = "Story_" + index };
         picture.transform.localScale = new Vector3(1024f, 2048f, 1f);
         StoryScript script = story.AddComponent<StoryScript>();
         script.storyTexture = picture;
         script.panelToClose = story;
-        Obj("CloseButton", story.transform).AddComponent<PanelToggleButtonScript>().panelToClose = story;
-    }
-
-    // An object under parent at its origin with unit local scale.
-    static GameObject Obj(string name, Transform parent, params Type[] components)
-    {
-        GameObject gameObject = Make.Obj(name, parent, components);
-        gameObject.transform.localScale = Vector3.one;
-        return gameObject;
+        Make.Obj("CloseButton", story.transform).AddComponent<PanelToggleButtonScript>().panelToClose = story;
     }
 
     static GameObject Panel(string name, Transform parent)
     {
-        GameObject panel = Obj(name, parent);
+        GameObject panel = Make.Obj(name, parent);
         panel.SetActive(false);
         return panel;
     }
 
     static UILabel Label(string name, Transform parent)
     {
-        return Obj(name, parent, typeof(UILabel)).GetComponent<UILabel>();
+        return Make.Obj(name, parent, typeof(UILabel)).GetComponent<UILabel>();
     }
 
     static UISprite Sprite(string name, Transform parent)
     {
-        return Obj(name, parent, typeof(UISprite)).GetComponent<UISprite>();
-    }
-
-    static UICheckbox Checkbox(string name, Transform parent, GameObject receiver, string function, Transform radio)
-    {
-        UICheckbox box = Obj(name, parent, typeof(UICheckbox)).GetComponent<UICheckbox>();
-        box.eventReceiver = receiver;
-        box.functionName = function;
-        box.radioButtonRoot = radio;
-        return box;
+        return Make.Obj(name, parent, typeof(UISprite)).GetComponent<UISprite>();
     }
 }

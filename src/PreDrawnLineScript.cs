@@ -8,7 +8,6 @@ public class PreDrawnLineScript : MonoBehaviour
 
 	void Start()
 	{
-		if (nodes.Count > 0)
-			LineDrawer.instance.GeneratePreDrawnLine(nodes);
+		LineDrawer.instance.GeneratePreDrawnLine(nodes);
 	}
 }
