@@ -199,7 +199,8 @@ public class GameTests : GameTest
         Assert.Null(GameObject.Find("HUD/SuccessEnd"));
     }
 
-    // Job 20: the laser kills water while on and lets it pass while off; the moving, turning spike kills water.
+    // Job 20: the moving, turning spike kills water. Poured as the README says, the water from the portal's twin
+    // falls through the laser: the beam lets it pass while off and kills it while on, and the level is still won.
     [Fact]
     public void Job20_LaserAndSpikeKillWater()
     {
@@ -208,25 +209,26 @@ public class GameTests : GameTest
         Vector3 spikeStart = spike.position;
         float spikeAngle = spike.eulerAngles.z;
         LaserColliderScript beam = Get<LaserColliderScript>("GAME_PANEL/Laser(Clone)/Collider");
-        GameObject lasered = Drop(0f, 9f);
-        Assert.Contains("play LaseredWater", Run("wait 0.6"));
-        Assert.False(lasered.activeSelf);
-        Run("wait 1.9");
-        Assert.False(beam.isActive);
-        Assert.False(beam.GetComponent<UISprite>().enabled);
-        GameObject passing = Drop(0f, 9f);
-        Run("wait 0.6");
-        Assert.True(passing.activeSelf);
-        Assert.True(passing.transform.position.y < 7.5f);
         Run("wait 0.5");
-        Assert.True(beam.isActive);
-
         Assert.NotEqual(spikeStart.x, spike.position.x);
         Assert.NotEqual(spikeAngle, spike.eulerAngles.z);
         GameObject spiked = Drop(spike.position.x, spike.position.y + 0.6f), spared = Drop(-6f, -7f);
         Run("wait 0.3");
         Assert.False(spiked.activeSelf);
         Assert.True(spared.activeSelf);
+        string off = Run("touch -10 7", "wait 2.5");
+        Assert.False(beam.isActive);
+        Assert.False(beam.GetComponent<UISprite>().enabled);
+        Assert.DoesNotContain("LaseredWater", off);
+        Assert.Contains(WaterPoolManager.poolWaters, w => w.gameObject.activeSelf
+            && Mathf.Abs(w.gameObject.transform.position.x - 10f) < 1.5f && w.gameObject.transform.position.y < 2f);
+        string on = Run("wait 1");
+        Assert.True(beam.isActive);
+        int killed = (on.Length - on.Replace("play LaseredWater", "").Length) / "play LaseredWater".Length;
+        Assert.True(killed > 0, on);
+        Assert.Equal(10 * killed, LaserParticleManager.instance.particleSystem.particleCount);
+        Run("wait 2.5", "release", "wait 6");
+        Assert.NotNull(GameObject.Find("HUD/SuccessEnd"));
     }
 
     // Job 20: the portal moves water to its twin keeping its speed; the booster pushes water along its axis.

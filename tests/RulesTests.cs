@@ -132,7 +132,7 @@ public class RulesTests : GameTest
         string lasered = "";
         for (int i = 0; i < 10; i++)
         {
-            Drop(0f, 9.5f);
+            Drop(10f, 3.2f);
             lasered += Run("wait 0.05");
         }
         Assert.Contains("SoundManager: play LaseredWater", lasered);
