@@ -73,7 +73,8 @@ public class RulesTests : GameTest
         }
     }
 
-    // Job 23; other packages keep gravity down whatever the tilt.
+    // Job 23; other packages keep gravity down whatever the tilt. Water at rest sleeps in package 1; in package 4
+    // resting water is kept awake and a tilt moves it.
     [Theory]
     [InlineData(4, 9.8f, 0f)]
     [InlineData(1, 0f, -9.8f)]
@@ -83,10 +84,10 @@ public class RulesTests : GameTest
         Run("tilt 0 -1");
         GameObject water = Drop(-6f, -8f);
         Run("wait 2");
+        Assert.Equal(package == 1, water.GetComponent<ChipmunkBody>().isSleeping);
         float x = water.transform.position.x;
         Run("tilt 1 0", "wait 1");
         Assert.Equal(new Vector2(gx, gy), Chipmunk.gravity);
-        Assert.False(water.GetComponent<ChipmunkBody>().isSleeping);
         Assert.Equal(gx > 0, water.transform.position.x > x + 1f);
     }
 

@@ -21,7 +21,8 @@ public static class Chipmunk
     public static Vector2 gravity
     {
         get { return ChipmunkNative.cpSpaceGetGravity(manager._space._handle); }
-        set { ChipmunkNative.cpSpaceSetGravity(manager._space._handle, value); }
+        // Chipmunk 7 wakes every body when gravity is set; the game sets it every frame, so only a change goes on.
+        set { if (value != gravity) ChipmunkNative.cpSpaceSetGravity(manager._space._handle, value); }
     }
 }
 
