@@ -182,7 +182,7 @@ public static class Commands
     {
         Transform t = g.transform;
         Console.WriteLine(Path(t) + ": active " + g.activeInHierarchy + (g.activeSelf ? "" : " (self off)") + ", tag " + g.tag
-            + ", local " + V(t.localPosition) + ", world " + V(t.position) + ", scale " + V(t.localScale));
+            + ", local " + V(t.localPosition) + ", world " + V(t.position) + ", rot " + V(t.eulerAngles) + ", scale " + V(t.localScale));
         foreach (Component c in g.GetComponents(typeof(Component)))
         {
             if (c is Transform)
@@ -220,6 +220,9 @@ public static class Commands
         {
             case null:
                 return "null";
+            case Material m when m != null:
+                string[] floats = m.GetPropertyNames(MaterialPropertyType.Float);
+                return floats.Length == 0 ? m.name : m.name + " {" + string.Join(", ", floats.Select(n => n + "=" + Format(m.GetFloat(n)))) + "}";
             case Object o:
                 return o == null ? "null" : o.name;
             case string s:

@@ -118,19 +118,24 @@ public class GameTests : GameTest
         Assert.Same(drawer.lineTypes[3], drawer.selectedLineType);
     }
 
-    // Job 16: holding the spawner pours pool water with squirt and spray, up to its capacity.
+    // Job 16: holding the spawner pours pool water with squirt and spray, up to its capacity; its fill level
+    // (seen with the host's show) goes down from the top of the filler to its bottom.
     [Fact]
     public void Job16_SpawnerPoursUpToItsCapacity()
     {
         Level(1, 2);
         LiquidSpawnerScript spawner = LiquidSpawnerScript.instance;
+        string fill = "show LiquidSpawner(Clone)/Filler";
+        Assert.Contains("{_ProgressY=7.5}", Run(fill));
         Assert.Contains("SoundManager2: play Squirt", Run("touch -8 7", "wait 0.5"));
+        Assert.Matches(@"\{_ProgressY=7\.[34]\d*\}", Run(fill));
         Assert.True(iTween.Count(spawner.gameObject) > 0);
         int poured = 100 - spawner.GetLeftWaterCount();
         Assert.InRange(poured, 5, 20);
         Assert.Equal(poured, Waters().Length);
         Assert.Contains("SoundManager2: stop", Run("wait 8"));
         Assert.Equal(0, spawner.GetLeftWaterCount());
+        Assert.Matches(@"\{_ProgressY=6\.[45]\d*\}", Run(fill));
         Assert.Equal(0, iTween.Count(spawner.gameObject));
         Assert.Equal(1f, spawner.transform.localScale.x);
         Assert.True(Waters().Length <= 100);
@@ -220,8 +225,7 @@ public class GameTests : GameTest
         Assert.False(beam.isActive);
         Assert.False(beam.GetComponent<UISprite>().enabled);
         Assert.DoesNotContain("LaseredWater", off);
-        Assert.Contains(WaterPoolManager.poolWaters, w => w.gameObject.activeSelf
-            && Mathf.Abs(w.gameObject.transform.position.x - 10f) < 1.5f && w.gameObject.transform.position.y < 2f);
+        Assert.Contains(Waters(), p => Mathf.Abs(p.x - 10f) < 1.5f && p.y < 2f);
         string on = Run("wait 1");
         Assert.True(beam.isActive);
         int killed = (on.Length - on.Replace("play LaseredWater", "").Length) / "play LaseredWater".Length;

@@ -150,7 +150,7 @@ namespace UnityEngine
         static float Wrap(float a)
         {
             a %= 360f;
-            if (a < 0f) a += 360f;
+            if (a <= 0f) a += 360f; // -0 too, which would print as "-0"
             return a >= 360f ? 0f : a;
         }
 

@@ -76,6 +76,8 @@ namespace UnityEngine
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
     }
 
+    public enum MaterialPropertyType { Float }
+
     public class Material : Object
     {
         readonly Dictionary<string, object> props = new Dictionary<string, object>();
@@ -90,6 +92,8 @@ namespace UnityEngine
         public void SetColor(string name, Color value) { props[name] = value; }
         public void SetTexture(string name, Texture value) { props[name] = value; }
         public void SetFloat(string name, float value) { props[name] = value; }
+        public float GetFloat(string name) { return Get(name, 0f); }
+        public string[] GetPropertyNames(MaterialPropertyType type) { return props.Where(kv => kv.Value is float).Select(kv => kv.Key).ToArray(); }
         T Get<T>(string name, T fallback) { return props.TryGetValue(name, out object v) ? (T)v : fallback; }
 
         internal Material Copy(Renderer r)
