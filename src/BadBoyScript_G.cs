@@ -134,8 +134,9 @@ public class BadBoyScript_G : MonoBehaviour
 		if (moveMode != MoveMode.None) 
 			moveStartTime = Time.time;
 		
-		// instantiate path from loop path
-		loopPathNodes = loopPath.nodes.ToArray();
+		// instantiate path from loop path; only the path mode needs one
+		if (loopPath != null)
+			loopPathNodes = loopPath.nodes.ToArray();
 
 		if (moveMode == MoveMode.Path) 
 		{	

@@ -118,7 +118,9 @@ public class ExplodingObjectScript_G : MonoBehaviour {
 			moveStartTime = Time.time;
 		}
 		
-		loopPathNodes = loopPath.nodes.ToArray();
+		if(loopPath != null){
+			loopPathNodes = loopPath.nodes.ToArray();
+		}
 		if(moveMode == MoveMode.Path){
 			LoopPath.GeneratePathVisual(loopPathNodes, pathVisualMaterial, 10, transform.position.z, loopPath.lineStyle);
 		}

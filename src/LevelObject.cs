@@ -26,6 +26,14 @@ public class LevelObject : MonoBehaviour
 	}
 	
 	/// <summary>
+	/// A destroyed object leaves the cache, so Play and Reset reach live objects only.
+	/// </summary>
+	void OnDestroy()
+	{
+		levelObjects.Remove(this);
+	}
+	
+	/// <summary>
 	/// Store our original transform to start off.
 	/// </summary>
 	public virtual void Start()

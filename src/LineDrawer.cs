@@ -248,6 +248,12 @@ public partial class LineDrawer : MonoBehaviour
 	{	
 		foreach(Line createdLine in createdLines)
 		{
+			foreach(IntPtr shapePtr in createdLine.shapePtrList)
+			{
+				ChipmunkBinding.cpSpaceRemoveShape(Chipmunk.manager._space._handle, shapePtr);
+				ChipmunkBinding.cpShapeFree(shapePtr);
+			}
+			
 			Destroy(createdLine.gameObject);
 		}
 		
@@ -332,6 +338,7 @@ public partial class LineDrawer : MonoBehaviour
         foreach(IntPtr shapePtr in line.shapePtrList)
         {
             ChipmunkBinding.cpSpaceRemoveShape(Chipmunk.manager._space._handle, shapePtr);
+            ChipmunkBinding.cpShapeFree(shapePtr);
         }
 
         line.shapePtrList.Clear();
@@ -628,6 +635,7 @@ public partial class LineDrawer : MonoBehaviour
                 {
 
                     ChipmunkBinding.cpSpaceRemoveShape(Chipmunk.manager._space._handle, shapePtr);
+                    ChipmunkBinding.cpShapeFree(shapePtr);
                 }
 
 	            lineToRemove.shapePtrList.Clear();
@@ -814,7 +822,7 @@ public partial class LineDrawer : MonoBehaviour
 		float newAngle = angle;
 
 		
-		int loopCount = Mathf.CeilToInt(Mathf.Abs(Vector2.Distance(position, prePosition)));
+		int loopCount = Mathf.FloorToInt(Vector2.Distance(position, prePosition) / positionLimit);
 		for(int i = 0; i < loopCount; i++)
 		{
 			if(i != 0)

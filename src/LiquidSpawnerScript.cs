@@ -119,7 +119,7 @@ public class LiquidSpawnerScript : MonoBehaviour {
 				if (!spawnEnabled && Input.GetMouseButton (0)) {
 					lastSpawn = Time.time - 2f * spawnInterval;
 					spawnEnabled = true;
-				} else {
+				} else if (!Input.GetMouseButton (0)) {
 					spawnEnabled = false;
 				}
 			
@@ -155,7 +155,7 @@ public class LiquidSpawnerScript : MonoBehaviour {
 							lastSpawn = Time.time - 2f * spawnInterval;
 							spawnEnabled = true;
 						}
-					} else {
+					} else if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled) {
 
 						spawnEnabled = false;
 					}

@@ -146,8 +146,9 @@ public class PortalPointScript : MonoBehaviour
 		if(moveMode != MoveMode.None)
 			moveStartTime = Time.time;
 			
-		// Nodes are read in every move mode, so each point needs a LoopPath child.
-		loopPathNodes = loopPath.nodes.ToArray();
+		// Only the path mode needs a LoopPath child.
+		if(loopPath != null)
+			loopPathNodes = loopPath.nodes.ToArray();
 		
 		if(moveMode == MoveMode.Path)
 		{
@@ -188,7 +189,8 @@ public class PortalPointScript : MonoBehaviour
 			
 			// Blocks the sibling from queuing the particle back here on arrival; its exit callback
 			// lifts the block.
-			otherPoint.GetComponent<PortalPointScript>().triggerEnterDisabledObjects.Add(teleportableObject.gameObject);
+			if(!otherPoint.GetComponent<PortalPointScript>().triggerEnterDisabledObjects.Contains(teleportableObject.gameObject))
+				otherPoint.GetComponent<PortalPointScript>().triggerEnterDisabledObjects.Add(teleportableObject.gameObject);
 		
 			removeObjects.Add(teleportableObject);
 		}

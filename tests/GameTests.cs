@@ -78,6 +78,13 @@ public class GameTests : GameTest
         Assert.True(LiquidSpawnerScript.instance.GetLeftWaterCount() < 95);
         Assert.Equal(0, bubbleA.SuckedWaterParticleCount);
         Assert.Contains(Waters(), p => p.y > 4f && p.x > -12f && p.x < -4f);
+
+        // A quick stroke, one frame long, still reaches the finger.
+        Run("touch -12 -6");
+        EngineHost.Move(Camera.main.WorldToScreenPoint(new Vector3(-8f, -6f, 0f)));
+        EngineHost.Frame();
+        Run("release");
+        Assert.True(Reach(-8f, -6f) < 0.5f);
     }
 
     // Job 14: 1-3 comes with a pre-drawn line; erasing its middle splits it and lets the water through.
@@ -139,6 +146,14 @@ public class GameTests : GameTest
         Assert.Equal(0, iTween.Count(spawner.gameObject));
         Assert.Equal(1f, spawner.transform.localScale.x);
         Assert.True(Waters().Length <= 100);
+
+        // Held, the spawner pours one drop each spawnInterval.
+        Level(1, 1);
+        spawner = LiquidSpawnerScript.instance;
+        spawner.spawnInterval = 0.25f;
+        int left = spawner.GetLeftWaterCount();
+        Run("touch 0 7", "wait 1");
+        Assert.InRange(left - spawner.GetLeftWaterCount(), 4, 5);
     }
 
     // Job 17: water falls and rests on the floor; a drop off the edge dies and its pool slot is reused.

@@ -124,7 +124,7 @@ public class RulesTests : GameTest
         Level(1, 1);
         Assert.Contains("AudioSource SoundManager: play MenuMusic", Printed);
         Assert.Contains("SoundManager2: play Squirt", Run("touch 0 7"));
-        string burst = Run("wait 2");
+        string burst = Run("wait 2.5");
         Assert.True(burst.IndexOf("play BubblePop") >= 0 && burst.IndexOf("play BubblePop") < burst.IndexOf("play CharacterEscape"), burst);
         string end = Run("release", "wait 5");
         Assert.True(end.IndexOf("play StarFill_3") >= 0 && end.IndexOf("play StarFill_3") < end.IndexOf("play BestScore"), end);
@@ -215,7 +215,10 @@ public class RulesTests : GameTest
     public void ResetPutsObjectsBackAndRemovesLines()
     {
         Level(1, 5);
+        Level(1, 5);
         LevelObject[] obstacles = GameObject.Find("GAME_PANEL").GetComponentsInChildren<LevelObject>();
+        // The first load's objects, destroyed with it, are no longer cached.
+        Assert.Equal(obstacles.OrderBy(o => o.name), LevelObject.levelObjects.OrderBy(o => o.name));
         Vector3[] places = obstacles.Select(o => o.transform.position).ToArray();
         Run("touch -14 -8", "move -10 -8", "release", "wait 2");
         Assert.Single(All<LineScript>());

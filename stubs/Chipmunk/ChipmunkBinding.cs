@@ -43,6 +43,16 @@ public static class ChipmunkBinding
             });
     }
 
+    // Frees the shape, after its removal when that still waits for the step to end.
+    public static void cpShapeFree(IntPtr shape)
+    {
+        ChipmunkSpace s = ChipmunkSpace.Of(ChipmunkNative.cpShapeGetSpace(shape));
+        if (s != null)
+            s.Do(() => ChipmunkNative.cpShapeFree(shape));
+        else
+            ChipmunkNative.cpShapeFree(shape);
+    }
+
     public static void cpSpaceReindexShape(IntPtr space, IntPtr shape)
     {
         ChipmunkSpace s = ChipmunkSpace.Of(space);
@@ -183,6 +193,7 @@ internal static class ChipmunkNative
     [DllImport(L)] public static extern IntPtr cpPolyShapeNew(IntPtr b, int count, Vect[] verts, Xform t, double radius);
     [DllImport(L)] public static extern void cpShapeFree(IntPtr shape);
     [DllImport(L)] public static extern IntPtr cpShapeGetBody(IntPtr shape);
+    [DllImport(L)] public static extern IntPtr cpShapeGetSpace(IntPtr shape);
     [DllImport(L)] public static extern void cpShapeSetFriction(IntPtr shape, double f);
     [DllImport(L)] public static extern void cpShapeSetElasticity(IntPtr shape, double e);
     [DllImport(L)] public static extern void cpShapeSetSensor(IntPtr shape, byte sensor);
