@@ -11,7 +11,7 @@ public class IdleCharacter_G : MonoBehaviour {
 		
 		SpriteAnimation_G currentSpriteAnimation = spriteAnimation.spriteAnimations[spriteAnimation.currentAnimationIndex];
 		
-		spriteAnimation.currentAnimationFrame = Random.Range(0 , currentSpriteAnimation.SpriteCount -1);
+		spriteAnimation.currentAnimationFrame = Random.Range(0 , currentSpriteAnimation.SpriteCount);
 		
 		//-- randomize the waiting for this specific idle animation too
 		currentSpriteAnimation.afterLoopPauseTime = Random.Range(minAfterLoopPause,maxAfterLoopPause);

@@ -102,7 +102,7 @@ public class LevelButtonScript : MonoBehaviour {
 			NGUITools.SetActive(MenuGUIEventListener.instance.warningPanel,true);
 			MenuSceneLanguageManager.instance.warningLabel.text = Languages.GetValueOf("FacebookShareDescription");
 		}
-		if(levelIndexToLoad == UserDataManager.threeStarUnlockedLevelIndex && !UserDataManager.unlockAllLevels){
+		if(levelIndexToLoad == UserDataManager.threeStarUnlockedLevelIndex && !UserDataManager.unlockAllLevels && isLocked){
 			NGUITools.SetActive(MenuGUIEventListener.instance.warningPanel,true);
 			MenuSceneLanguageManager.instance.warningLabel.text = Languages.GetValueOf("ThreeStarLevelDescription");
 		}

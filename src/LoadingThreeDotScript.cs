@@ -10,6 +10,7 @@ public class LoadingThreeDotScript : MonoBehaviour {
 	
 	void Awake () {
 		dotLabel = GetComponent<UILabel>();
+		originalString = dotLabel.text;
 		lastCycleTime = Time.time;
 	}
 	

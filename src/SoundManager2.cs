@@ -52,6 +52,7 @@ public class SoundManager2 : MonoBehaviour {
 	
 	public void StopStarFill() {
 		
+		StopAllCoroutines();
 		audio.Stop();
 	}
 	

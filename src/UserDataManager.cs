@@ -62,6 +62,7 @@ public class UserDataManager : MonoBehaviour {
 		}
 		catch (IOException e) {
 			Debug.LogError(e.Message);
+			userData = new UserData();
 			return;
 		}
 		
