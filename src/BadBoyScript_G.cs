@@ -161,19 +161,19 @@ public class BadBoyScript_G : MonoBehaviour
 		}
 
 		// add me (badboy) to instances
-		bool fill = false;
+		bool hasNullInstance = false;
 		// A null entry means a registered enemy has been destroyed, so the list is emptied before
 		// this one is added.
-		foreach (var i in instances) 
+		foreach (var badBoy in instances) 
 		{
-			if (i == null) 
+			if (badBoy == null) 
 			{
-				fill = true;
+				hasNullInstance = true;
 				break;
 			}
 		}
 		
-		if (fill) instances.Clear();
+		if (hasNullInstance) instances.Clear();
 		
 		instances.Add(this);
 	}
@@ -316,7 +316,7 @@ public class BadBoyScript_G : MonoBehaviour
 			// Each absorbed particle enlarges the scale pulse by extraScale for 0.1 s, giving a
 			// brief swell.
 			randomScale += extraScale;
-			StartCoroutine(normalizeAllOnes());
+			StartCoroutine(RemoveExtraScale());
 
 			SuckedWaterParticleCount++;
 			otherObject.GetComponent<WaterParticleScript>().Kill();	
@@ -331,7 +331,7 @@ public class BadBoyScript_G : MonoBehaviour
 		}
 	}
 
-	IEnumerator normalizeAllOnes() 
+	IEnumerator RemoveExtraScale() 
 	{
 		yield return new WaitForSeconds(0.1f);
 		randomScale -= extraScale;

@@ -33,10 +33,10 @@ public class BoosterAreaScript : MonoBehaviour
 				float curPosOffset = Mathf.Min(remainDis / transform.localScale.y, 1f);
 				float realPosOffset = 1f - curPosOffset;
 				float strength = Mathf.Pow(realPosOffset, 1f/4f);
-				float speed = maxForce * strength;
+				float force = maxForce * strength;
 				
-				// set header force
-				ChipmunkBinding._cpBodySetForce(body.body, speed * targetDir * 0.01f);
+				// push along the area's up axis
+				ChipmunkBinding._cpBodySetForce(body.body, force * targetDir * 0.01f);
 			}
 			else 
 			{

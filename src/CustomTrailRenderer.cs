@@ -168,12 +168,12 @@ public class CustomTrailRenderer : MonoBehaviour
 				bool isEndLoop = i == trailPointsCount ? true : false;
 				float step = (float)i / (float)trailPointsCount;
 				float width = (Mathf.Lerp(endWidth, startWidth, step)) / 2;
-				int vertIndexOdd = i * 2;
-				int vertIndexEven = i * 2 + 1;
+				int vertIndexEven = i * 2;
+				int vertIndexOdd = i * 2 + 1;
 				
 				if(!isEndLoop){
-					vertices[vertIndexOdd] = new Vector3(trailPoints[i].position.x + trailPoints[i].bisector.x * width, trailPoints[i].position.y + trailPoints[i].bisector.y * width, trailPoints[i].position.z);
-					vertices[vertIndexEven] = new Vector3(trailPoints[i].position.x - trailPoints[i].bisector.x * width, trailPoints[i].position.y - trailPoints[i].bisector.y * width, trailPoints[i].position.z);
+					vertices[vertIndexEven] = new Vector3(trailPoints[i].position.x + trailPoints[i].bisector.x * width, trailPoints[i].position.y + trailPoints[i].bisector.y * width, trailPoints[i].position.z);
+					vertices[vertIndexOdd] = new Vector3(trailPoints[i].position.x - trailPoints[i].bisector.x * width, trailPoints[i].position.y - trailPoints[i].bisector.y * width, trailPoints[i].position.z);
 				}
 				else{
 					//if no movement take last bisector
@@ -182,8 +182,8 @@ public class CustomTrailRenderer : MonoBehaviour
 						lastObjectBisector = new Vector2(bisector.y, -bisector.x).normalized;
 					}
 
-					vertices[vertIndexOdd] = new Vector3(this.transform.position.x + lastObjectBisector.x * width, this.transform.position.y + lastObjectBisector.y * width, this.transform.position.z);
-					vertices[vertIndexEven] = new Vector3(this.transform.position.x - lastObjectBisector.x * width, this.transform.position.y - lastObjectBisector.y * width, this.transform.position.z);
+					vertices[vertIndexEven] = new Vector3(this.transform.position.x + lastObjectBisector.x * width, this.transform.position.y + lastObjectBisector.y * width, this.transform.position.z);
+					vertices[vertIndexOdd] = new Vector3(this.transform.position.x - lastObjectBisector.x * width, this.transform.position.y - lastObjectBisector.y * width, this.transform.position.z);
 				}
 			}
 		}

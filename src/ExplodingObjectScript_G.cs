@@ -252,7 +252,7 @@ public class ExplodingObjectScript_G : MonoBehaviour {
 		if (otherObject.tag == "WaterParticle" && !GameManagerScript.instance.IsGameEnded() && SuckedWaterParticleCount < totalParticleToSuck)
 		{
 			randomScale = randomScale + extraScale;
-			StartCoroutine(normalizeAllOnes());
+			StartCoroutine(RemoveExtraScale());
 			SuckedWaterParticleCount++;
 			otherObject.GetComponent<WaterParticleScript>().Kill();
 			if(SuckedWaterParticleCount >= totalParticleToSuck){
@@ -280,7 +280,7 @@ public class ExplodingObjectScript_G : MonoBehaviour {
 	{
 	}
 	
-	IEnumerator normalizeAllOnes(){
+	IEnumerator RemoveExtraScale(){
 		yield return new WaitForSeconds(0.1f);
 		randomScale = randomScale - extraScale;
 	}

@@ -254,7 +254,7 @@ public class GameManagerScript : MonoBehaviour
         if (packageIndexToLoad == 4)
         {
             Chipmunk.gravity = new Vector2(Input.acceleration.x * 9.8f, Input.acceleration.y * 9.8f);
-            WaterPoolManager.instance.wakeMeUp();
+            WaterPoolManager.instance.WakeUpWaters();
         }
         else
         {

@@ -46,8 +46,8 @@ public class LevelButtonScript : MonoBehaviour {
 			}
 
 			if(!isLocked){
-				foreach(UISprite sprite_ in lockSprites){
-					NGUITools.SetActive(sprite_.gameObject,false);				
+				foreach(UISprite lockSprite in lockSprites){
+					NGUITools.SetActive(lockSprite.gameObject,false);				
 				}
 				
 				NGUITools.SetActive(levelIndexLabel.gameObject,true);
@@ -77,8 +77,8 @@ public class LevelButtonScript : MonoBehaviour {
 					star2.color = Color.white;
 				}
 			}else{
-				foreach(UISprite sprite_ in lockSprites){
-					NGUITools.SetActive(sprite_.gameObject,true);				
+				foreach(UISprite lockSprite in lockSprites){
+					NGUITools.SetActive(lockSprite.gameObject,true);				
 				}
 
 				NGUITools.SetActive(levelIndexLabel.gameObject,false);
@@ -112,8 +112,8 @@ public class LevelButtonScript : MonoBehaviour {
 		}
 
 		if(GameManagerScript.packageIndexToLoad > 0 && levelIndexToLoad > 0){
-			TextAsset asset_ = Resources.Load("Level_"+ GameManagerScript.packageIndexToLoad +"_"+levelIndexToLoad,typeof(TextAsset)) as TextAsset;
-			if(asset_ != null){
+			TextAsset levelAsset = Resources.Load("Level_"+ GameManagerScript.packageIndexToLoad +"_"+levelIndexToLoad,typeof(TextAsset)) as TextAsset;
+			if(levelAsset != null){
 				GameManagerScript.levelIndexToLoad = levelIndexToLoad;
 				StartCoroutine(BlackFaderScript.instance.AnimateFadeInOut(new BlackFaderScript.OnFadeInDoneEvent(OnClickFadeDone)));
 			}

@@ -870,11 +870,11 @@ public partial class LineDrawer : MonoBehaviour
 	
 	void CorrectLineVertices(Line line)
 	{
-		int cutrrentIndex = line.currentCircleCount - 1;
-		int preIndex = cutrrentIndex - 1;
+		int currentIndex = line.currentCircleCount - 1;
+		int preIndex = currentIndex - 1;
 		int prePreIndex = preIndex - 1;
 		
-		if(cutrrentIndex == 0) { return; }
+		if(currentIndex == 0) { return; }
 		else if(preIndex == 0)
         {
             float angle = line.lineMeshData.circleAngles[1];
@@ -900,7 +900,7 @@ public partial class LineDrawer : MonoBehaviour
             Vector2 prePrePosition = line.lineMeshData.circlePositions[prePreIndex];
             Vector2 prePosition = line.lineMeshData.circlePositions[preIndex];
             
-            Vector2 currentPosition = line.lineMeshData.circlePositions[cutrrentIndex];
+            Vector2 currentPosition = line.lineMeshData.circlePositions[currentIndex];
             
             Vector2 diff = currentPosition - prePrePosition;
             float angle = Vector2AngleDifference(Vector2.right, diff.normalized);

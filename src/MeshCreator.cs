@@ -82,17 +82,17 @@ public class MeshCreator : MonoBehaviour {
 		Vector2[] input = tempPointList.ToArray();
 
 
-		GameObject m_GameObject = new GameObject("Mesh");
+		GameObject meshObject = new GameObject("Mesh");
 		
-		m_GameObject.name = meshName;
-		MeshFilter m_MeshFilter = m_GameObject.gameObject.AddComponent<MeshFilter>();
-		MeshRenderer m_MeshRenderer = m_GameObject.gameObject.AddComponent<MeshRenderer>();
+		meshObject.name = meshName;
+		MeshFilter meshFilter = meshObject.AddComponent<MeshFilter>();
+		MeshRenderer meshRenderer = meshObject.AddComponent<MeshRenderer>();
 		
-		Mesh m_Mesh = new Mesh();
+		Mesh mesh = new Mesh();
 		
-		m_MeshFilter.sharedMesh = m_Mesh;
+		meshFilter.sharedMesh = mesh;
 		
-		m_MeshRenderer.renderer.material = meshMaterial;
+		meshRenderer.renderer.material = meshMaterial;
 		
 		//Parse input vertices into vertices in 3d-space, with every position's z => 0:
 		Vector3[] vertices = new Vector3[input.Length];
@@ -114,26 +114,26 @@ public class MeshCreator : MonoBehaviour {
 		int[] triangles = tr.Triangulate();
 
 		//Write mesh object:	
-		m_MeshFilter.sharedMesh.vertices = vertices;
-		m_MeshFilter.sharedMesh.uv = uvs;
-		m_MeshFilter.sharedMesh.triangles = triangles;
-        m_MeshFilter.sharedMesh.RecalculateNormals();
-		m_MeshFilter.sharedMesh.RecalculateBounds();
-		m_MeshFilter.sharedMesh.Optimize();
+		meshFilter.sharedMesh.vertices = vertices;
+		meshFilter.sharedMesh.uv = uvs;
+		meshFilter.sharedMesh.triangles = triangles;
+        meshFilter.sharedMesh.RecalculateNormals();
+		meshFilter.sharedMesh.RecalculateBounds();
+		meshFilter.sharedMesh.Optimize();
 
 
 
 
 		//Add CreatedMeshScript to newly created mesh (This mesh is created in editMode only and must be serialized):
-		CreatedMeshScript createdMeshScript = m_GameObject.gameObject.AddComponent<CreatedMeshScript>();
+		CreatedMeshScript createdMeshScript = meshObject.AddComponent<CreatedMeshScript>();
 		createdMeshScript.vertexList.AddRange(vertices);
 		createdMeshScript.meshCreator = this;
 		
-		ShadowScript shadowScript = m_GameObject.gameObject.AddComponent<ShadowScript>();
+		ShadowScript shadowScript = meshObject.AddComponent<ShadowScript>();
 		shadowScript.useBiggerOffset = true;
 		
 		//Parent it to transform:
-		m_GameObject.transform.parent = this.transform;
+		meshObject.transform.parent = this.transform;
 		
 	}
 	

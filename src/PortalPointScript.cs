@@ -181,9 +181,9 @@ public class PortalPointScript : MonoBehaviour
 		
 		foreach(TeleportableObject teleportableObject in teleportableObjects)
 		{
-			ChipmunkBody otherPointBody = teleportableObject.gameObject.GetComponent<ChipmunkBody>();
-			ChipmunkBinding.cpBodySetPos(otherPointBody.handle, otherPoint.position);
-			ChipmunkBinding._cpBodySetVel(otherPointBody.handle, teleportableObject.velocity);
+			ChipmunkBody objectBody = teleportableObject.gameObject.GetComponent<ChipmunkBody>();
+			ChipmunkBinding.cpBodySetPos(objectBody.handle, otherPoint.position);
+			ChipmunkBinding._cpBodySetVel(objectBody.handle, teleportableObject.velocity);
 			
 			teleportableObject.gameObject.GetComponent<WaterParticleScript>().ResetTrailRenderer();
 			

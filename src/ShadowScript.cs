@@ -32,13 +32,13 @@ public class ShadowScript : MonoBehaviour
 	
 	public class MaterialTextureGroup
 	{
-		public Material materialPtr = null;
-		public Texture texturePtr = null;
+		public Material material = null;
+		public Texture texture = null;
 
 		public MaterialTextureGroup(Material material, Texture texture)
 		{
-			materialPtr = material;
-			texturePtr = texture;
+			this.material = material;
+			this.texture = texture;
 		}
 	}
 	
@@ -57,10 +57,10 @@ public class ShadowScript : MonoBehaviour
 		
 		SetPosition();
 		
-		MeshFilter fMeshFilter = shadowObject.AddComponent<MeshFilter>();
-		MeshRenderer fMeshRenderer = shadowObject.AddComponent<MeshRenderer>();
+		MeshFilter shadowMeshFilter = shadowObject.AddComponent<MeshFilter>();
+		MeshRenderer shadowMeshRenderer = shadowObject.AddComponent<MeshRenderer>();
 		
-		fMeshFilter.sharedMesh = GetComponent<MeshFilter>().sharedMesh;
+		shadowMeshFilter.sharedMesh = GetComponent<MeshFilter>().sharedMesh;
 		
 		MaterialTextureGroup materialTexture = null;
 		
@@ -68,7 +68,7 @@ public class ShadowScript : MonoBehaviour
 		// offset or scale share the first one's material.
 		foreach(MaterialTextureGroup mtg in shadowMaterialTextureGroups)
 		{
-			if(mtg.texturePtr == transform.renderer.sharedMaterial.mainTexture)
+			if(mtg.texture == transform.renderer.sharedMaterial.mainTexture)
 			{
 				materialTexture = mtg;
 				break;
@@ -85,13 +85,13 @@ public class ShadowScript : MonoBehaviour
 			newMaterial.mainTextureOffset = transform.renderer.sharedMaterial.mainTextureOffset;
 			newMaterial.mainTextureScale = transform.renderer.sharedMaterial.mainTextureScale;
 		
-			fMeshRenderer.sharedMaterial = newMaterial;
+			shadowMeshRenderer.sharedMaterial = newMaterial;
 			
 			shadowMaterialTextureGroups.Add(new MaterialTextureGroup(newMaterial, transform.renderer.sharedMaterial.mainTexture));
 		}
 		else
 		{
-			fMeshRenderer.sharedMaterial = materialTexture.materialPtr;
+			shadowMeshRenderer.sharedMaterial = materialTexture.material;
 		}
 	}
 	

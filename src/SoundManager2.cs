@@ -42,12 +42,12 @@ public class SoundManager2 : MonoBehaviour {
 		audio.Stop();
 	}
 	
-	public void PlayStarFill(float a) {
+	public void PlayStarFill(float starCount) {
 		
 		starFilling = true;
 		
 		if (SoundManager.instance.soundEnabled)
-			StartCoroutine(PlayStarFillCoroutine(a));
+			StartCoroutine(PlayStarFillCoroutine(starCount));
 	}
 	
 	public void StopStarFill() {
@@ -56,14 +56,14 @@ public class SoundManager2 : MonoBehaviour {
 		audio.Stop();
 	}
 	
-	private IEnumerator PlayStarFillCoroutine (float a) {
+	private IEnumerator PlayStarFillCoroutine (float starCount) {
 		yield return new WaitForSeconds(0.5f);
 		
-		if (a == 1f)
+		if (starCount == 1f)
 			audio.PlayOneShot(starFillSound_1);
-		else if (a == 2f)
+		else if (starCount == 2f)
 			audio.PlayOneShot(starFillSound_2);
-		else if (a == 3f)
+		else if (starCount == 3f)
 			audio.PlayOneShot(starFillSound_3);
 	}
 }

@@ -23,7 +23,7 @@ public class UserData
 		
 		int passedLevelNumber = 0;
 		int totalLevelStarCount = 0;
-		bool starackLevelHasBeenPassed = false;
+		bool oneStarLevelHasBeenPassed = false;
 		foreach (LevelUserData levelUserData in levelUserDatas) {
 			if (levelUserData.packageIndex == packageIndex) {
 				packageUserData.levelCount++;
@@ -38,7 +38,7 @@ public class UserData
 				}
 				
 				if (levelUserData.starCount == 1) {
-					starackLevelHasBeenPassed = true;
+					oneStarLevelHasBeenPassed = true;
 				}
 			}
 		}
@@ -61,7 +61,7 @@ public class UserData
 			packageUserData.oneStarSpecialLevelUnlocked = true;
 		}
 		
-		if (!starackLevelHasBeenPassed && packageUserData.oneStarSpecialLevelUnlocked) {
+		if (!oneStarLevelHasBeenPassed && packageUserData.oneStarSpecialLevelUnlocked) {
 			packageUserData.twoStarSpecialLevelUnlocked = true;
 		}
 

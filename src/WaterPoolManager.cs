@@ -119,7 +119,7 @@ public class WaterPoolManager : MonoBehaviour
 		poolWaterData.gameObject.SetActive(false);
 	}
 	
-	public void wakeMeUp()
+	public void WakeUpWaters()
 	{
 		foreach (PoolWaterData poolWaterData in poolWaters)
 		{
