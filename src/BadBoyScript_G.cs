@@ -53,7 +53,7 @@ public class BadBoyScript_G : MonoBehaviour
 		}
 		set {
 			suckedWaterParticleCount = value;
-			fillerTransform.fillAmount = (float) suckedWaterParticleCount / (float) totalParticleToSuck;
+			fillerTransform.fillAmount = (float) suckedWaterParticleCount / totalParticleToSuck;
 		}
 	}
 
@@ -107,7 +107,7 @@ public class BadBoyScript_G : MonoBehaviour
 		ChipmunkCircleShape shape = gameObject.GetComponent<ChipmunkCircleShape>();
 		// Radius grows with capacity from a base of 0.65: a capacity of 30 gives 0.65 × 30/15 =
 		// 1.3.
-		shape.radius = 0.65f * ((float) totalParticleToSuck / (float) minTotalParticleToSuck);
+		shape.radius = 0.65f * ((float) totalParticleToSuck / minTotalParticleToSuck);
 
 		loopPath = transform.GetComponentInChildren<LoopPath>();
 		flyingCharacterClone = Instantiate(flyingCharacter, transform.position, Quaternion.identity) as Transform;
@@ -119,7 +119,7 @@ public class BadBoyScript_G : MonoBehaviour
 		if (randomTextureSet.Length > 0)
 			baloonTransform.spriteName = randomTextureSet[Random.Range(0, randomTextureSet.Length)];
 
-		transform.localScale = transform.localScale * ((float) totalParticleToSuck / (float) minTotalParticleToSuck);
+		transform.localScale = transform.localScale * ((float) totalParticleToSuck / minTotalParticleToSuck);
 		
 		origPosition = transform.position;
 		randomMove = Random.Range(randomMoveMin, randomMoveMax);
@@ -349,9 +349,9 @@ public class BadBoyScript_G : MonoBehaviour
 		{
 			Transform water = WaterPoolManager.instance.Instantiate(transform.position, Quaternion.identity).transform;
 
-			Vector2 force = new Vector2(Mathf.Cos((float) i / (float) totalParticleToSuck * Mathf.PI * 2f) * explosionForce,
-				Mathf.Sin((float) i / (float) totalParticleToSuck * Mathf.PI * 2f) * explosionForce);
-			water.GetComponent<ChipmunkBody>().velocity = (Vector2) force;
+			Vector2 force = new Vector2(Mathf.Cos((float) i / totalParticleToSuck * Mathf.PI * 2f) * explosionForce,
+				Mathf.Sin((float) i / totalParticleToSuck * Mathf.PI * 2f) * explosionForce);
+			water.GetComponent<ChipmunkBody>().velocity = force;
 		}
 		Kill();
 	}

@@ -24,7 +24,7 @@ public class CreatedMeshScript : MonoBehaviour {
 				chipmunkSegment = meshCreator.chipmunkSegment.transform;
 			}
 			MeshFilter meshFilter = GetComponent<MeshFilter>();
-			for (int i = 0; i < meshFilter.mesh.triangles.Length ; i+=2,i++)
+			for (int i = 0; i < meshFilter.mesh.triangles.Length ; i += 3)
 			{
 				Vector2 point1 = (Vector2)meshFilter.mesh.vertices [meshFilter.mesh.triangles [i]];
 				Vector2 point2 = (Vector2)meshFilter.mesh.vertices [meshFilter.mesh.triangles [i + 1]];

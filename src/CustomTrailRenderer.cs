@@ -165,8 +165,8 @@ public class CustomTrailRenderer : MonoBehaviour
 			// Generate the trail mesh vertices
 			for (int i = 0; i < trailPointsCount + 1; i++)
 			{
-				bool isEndLoop = i == trailPointsCount ? true : false;
-				float step = (float)i / (float)trailPointsCount;
+				bool isEndLoop = i == trailPointsCount;
+				float step = (float)i / trailPointsCount;
 				float width = (Mathf.Lerp(endWidth, startWidth, step)) / 2;
 				int vertIndexEven = i * 2;
 				int vertIndexOdd = i * 2 + 1;
@@ -209,7 +209,7 @@ public class CustomTrailRenderer : MonoBehaviour
 			UVs.Clear();
 			//draw UVs
 			for(int i = 0; i < vertices.Count; i++){
-				float step = (float)i / (float)(vertices.Count - 1);
+				float step = (float)i / (vertices.Count - 1);
 				if(i % 2 == 0){
 					UVs.Add(new Vector2(0, step));
 				}

@@ -43,7 +43,7 @@ public class ExplodingObjectScript_G : MonoBehaviour {
 		}
 		set{
 			suckedWaterParticleCount = value;
-			fillerTransform.fillAmount = (float)suckedWaterParticleCount/(float)totalParticleToSuck;
+			fillerTransform.fillAmount = (float)suckedWaterParticleCount/totalParticleToSuck;
 		}
 	}	
 	
@@ -88,7 +88,7 @@ public class ExplodingObjectScript_G : MonoBehaviour {
 	
 	void Awake(){
 		ChipmunkCircleShape circleShape = gameObject.GetComponent<ChipmunkCircleShape>();
-		circleShape.radius = 0.65f * ((float)totalParticleToSuck/(float)minTotalParticleToSuck);
+		circleShape.radius = 0.65f * ((float)totalParticleToSuck/minTotalParticleToSuck);
 		loopPath = transform.GetComponentInChildren<LoopPath>();
 		//clone to not abstract the original parameters
 		flyingCharacterClone = Instantiate(flyingCharacter, transform.position, Quaternion.identity) as Transform;
@@ -102,7 +102,7 @@ public class ExplodingObjectScript_G : MonoBehaviour {
 			baloonTransform.spriteName = randomTextureSet[Random.Range(0, randomTextureSet.Length)];
 		}
 		
-		transform.localScale = transform.localScale * ((float)totalParticleToSuck/(float)minTotalParticleToSuck);
+		transform.localScale = transform.localScale * ((float)totalParticleToSuck/minTotalParticleToSuck);
 		
 		origPosition = transform.position;
 		randomMove = Random.Range(randomMoveMin, randomMoveMax);
@@ -128,7 +128,7 @@ public class ExplodingObjectScript_G : MonoBehaviour {
 			int segments = 40;
 			Vector3[] circlePathNodes = new Vector3[segments + 1];
 			for(int i = 0; i <= segments; i++){
-				float stepCircle = (float)i / (float)segments;
+				float stepCircle = (float)i / segments;
 				float xCircle = Mathf.Cos(stepCircle * Mathf.PI * 2) * circleMoveWidth;
 				float yCircle = Mathf.Sin(stepCircle * Mathf.PI * 2) * circleMoveHeight;
 				
@@ -214,7 +214,7 @@ public class ExplodingObjectScript_G : MonoBehaviour {
 			Vector3 startPoint = new Vector3(originPoint.x + Mathf.Cos(0) * circleMoveWidth, originPoint.y + Mathf.Sin(0) * circleMoveHeight, originPoint.z);
 			Vector3 prev = startPoint;
 			for(int i = 1; i <  segments; i++){
-				float step = (float)i / (float)segments;
+				float step = (float)i / segments;
 				float x = Mathf.Cos(step * Mathf.PI * 2) * circleMoveWidth;
 				float y = Mathf.Sin(step * Mathf.PI * 2) * circleMoveHeight;
 				//draw tiny line
@@ -293,7 +293,7 @@ public class ExplodingObjectScript_G : MonoBehaviour {
 		
 		for(int i = 0; i < totalParticleToSuck; i++){
 			Transform water = WaterPoolManager.instance.Instantiate(transform.position, Quaternion.identity).transform;
-			Vector2 force = new Vector2(Mathf.Cos((float)i/(float)totalParticleToSuck * Mathf.PI * 2)  * explosionForce, Mathf.Sin((float)i/(float)totalParticleToSuck * Mathf.PI * 2)  * explosionForce);
+			Vector2 force = new Vector2(Mathf.Cos((float)i/totalParticleToSuck * Mathf.PI * 2)  * explosionForce, Mathf.Sin((float)i/totalParticleToSuck * Mathf.PI * 2)  * explosionForce);
 			water.GetComponent<ChipmunkBody>().velocity = force;
 		}
 		Kill();

@@ -262,7 +262,7 @@ public class GameManagerScript : MonoBehaviour
         }
     
         //** update the progress bars **//
-        lineProgressBar.fillAmount = (float)(lineDrawer.lineDrawLimit - lineDrawer.GetUsedLineCount()) / (float)globalLineLimit;
+        lineProgressBar.fillAmount = (float)(lineDrawer.lineDrawLimit - lineDrawer.GetUsedLineCount()) / globalLineLimit;
 
         UpdateStarProgressBar();
     }
@@ -278,8 +278,8 @@ public class GameManagerScript : MonoBehaviour
 
     private void InitStarProgressBar()
     {
-        threeStarPoint = Mathf.FloorToInt(maxPoint * ((float)(this.threeStarLimit) / 100f));
-        twoStarPoint = Mathf.FloorToInt(maxPoint * ((float)(this.twoStarLimit) / 100f));
+        threeStarPoint = Mathf.FloorToInt(maxPoint * (this.threeStarLimit / 100f));
+        twoStarPoint = Mathf.FloorToInt(maxPoint * (this.twoStarLimit / 100f));
     }
 
     private void UpdateStarProgressBar()
@@ -295,7 +295,7 @@ public class GameManagerScript : MonoBehaviour
 
         star3FilledSprite.fillAmount = Mathf.Clamp((currentPoint - threeStarPoint) / (float)(maxPoint - threeStarPoint),0.0f,1.0f);
         star2FilledSprite.fillAmount = Mathf.Clamp((currentPoint - twoStarPoint) / (float)(threeStarPoint - twoStarPoint),0.0f,1.0f);
-		star1FilledSprite.fillAmount = Mathf.Clamp((float)currentPoint / (float)(twoStarPoint),0.0f,1.0f);
+		star1FilledSprite.fillAmount = Mathf.Clamp((float)currentPoint / twoStarPoint,0.0f,1.0f);
     }
 
     private void BackToMenuInGameButtonClick()
@@ -468,7 +468,7 @@ public class GameManagerScript : MonoBehaviour
 
     private int CalculateStarCount(int totalPoint, int maximumPoint, int threeStarPercentage, int twoStarPercentage)
     {
-        int scorePercentage = Mathf.CeilToInt((float)totalPoint / (float)maximumPoint * 100f);
+        int scorePercentage = Mathf.CeilToInt((float)totalPoint / maximumPoint * 100f);
 
 
         if (scorePercentage >= threeStarPercentage)

@@ -78,7 +78,7 @@ public partial class LevelLoader_G : MonoBehaviour
 		int allowedLineTypeCount = binaryReader.ReadInt32();
 		for (int i = 0; i < allowedLineTypeCount; i++)
 		{
-			lineDrawer.allowedLineTypeIndexes.Add((int)binaryReader.ReadInt32());
+			lineDrawer.allowedLineTypeIndexes.Add(binaryReader.ReadInt32());
 		}
 		
 		// Star
@@ -352,7 +352,7 @@ public partial class LevelLoader_G : MonoBehaviour
 		int allowedLineTypeCount = binaryReader.ReadInt32();
 		for (int i = 0; i < allowedLineTypeCount; i++)
 		{
-			lineDrawer.allowedLineTypeIndexes.Add((int)binaryReader.ReadInt32());
+			lineDrawer.allowedLineTypeIndexes.Add(binaryReader.ReadInt32());
 		}
 	
 		// Star

@@ -348,13 +348,7 @@ public partial class LineDrawer : MonoBehaviour
             return;
         }
 
-		List<Vector2> positions = new List<Vector2>();
-		for(int circleIndex = 0; circleIndex < line.lineMeshData.circlePositions.Count; circleIndex++)
-		{
-			positions.Add(line.lineMeshData.circlePositions[circleIndex]);
-		}
-		
-		vertexPositions = positions.ToArray();
+		vertexPositions = line.lineMeshData.circlePositions.ToArray();
 
         for(int vertexPositionIndex = 0; vertexPositionIndex < vertexPositions.Length; vertexPositionIndex++)
         {
@@ -819,9 +813,7 @@ public partial class LineDrawer : MonoBehaviour
 		
 		Vector2 newPosition = position;
 		
-		float newAngle = angle;
 
-		
 		int loopCount = Mathf.FloorToInt(Vector2.Distance(position, prePosition) / positionLimit);
 		for(int i = 0; i < loopCount; i++)
 		{
@@ -840,7 +832,7 @@ public partial class LineDrawer : MonoBehaviour
 			line.currentCircleCount++;
 			
 			line.lineMeshData.circlePositions.Add(newPosition);
-			line.lineMeshData.circleAngles.Add(newAngle);
+			line.lineMeshData.circleAngles.Add(angle);
 			line.lineMeshData.circleExists.Add(true);
 
 			CorrectLineVertices(line);
@@ -880,7 +872,6 @@ public partial class LineDrawer : MonoBehaviour
             float angle = line.lineMeshData.circleAngles[1];
             line.lineMeshData.circleAngles[0] = angle;
             
-            float _angle = angle;
             Vector2 _position = line.lineMeshData.circlePositions[preIndex]; 
             
             for(int i = 0; i < circleVerticeIntensity; i++)
@@ -888,7 +879,7 @@ public partial class LineDrawer : MonoBehaviour
                 float _p = i / (float)circleVerticeIntensity * Mathf.PI * 2f + Mathf.PI / 2f;
                 Vector3 _vertex = new Vector3 (0, Mathf.Sin(_p), Mathf.Cos(_p)) *  lineThickness;
                 
-                Vector2 _rotatedvertex = RotatePoint(new Vector2(_vertex.x, _vertex.y), _angle);
+                Vector2 _rotatedvertex = RotatePoint(new Vector2(_vertex.x, _vertex.y), angle);
                 
                 _vertex = new Vector3(_position.x + _rotatedvertex.x, _position.y + _rotatedvertex.y, _vertex.z);
                 

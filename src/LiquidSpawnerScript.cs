@@ -43,10 +43,10 @@ public class LiquidSpawnerScript : MonoBehaviour {
 			
 			spawnedWaterParticleCount = value;
 			if (fillerObject == null) {
-				renderer.material.SetFloat("_ProgressY",renderer.bounds.min.y + (float)(startingWaterCapacity-spawnedWaterParticleCount) / (float)GameManagerScript.globalWaterCapacity * renderer.bounds.size.y);
+				renderer.material.SetFloat("_ProgressY",renderer.bounds.min.y + (float)(startingWaterCapacity-spawnedWaterParticleCount) / GameManagerScript.globalWaterCapacity * renderer.bounds.size.y);
 			}
 			else if (fillerObject != null) {
-				fillerObject.renderer.material.SetFloat("_ProgressY",fillerObject.renderer.bounds.min.y + (float)(startingWaterCapacity-spawnedWaterParticleCount) / (float)GameManagerScript.globalWaterCapacity * fillerObject.renderer.bounds.size.y);
+				fillerObject.renderer.material.SetFloat("_ProgressY",fillerObject.renderer.bounds.min.y + (float)(startingWaterCapacity-spawnedWaterParticleCount) / GameManagerScript.globalWaterCapacity * fillerObject.renderer.bounds.size.y);
 			}
 		}
 	}
@@ -63,8 +63,8 @@ public class LiquidSpawnerScript : MonoBehaviour {
 	}
 	
 	void Start () {
-		spawnDirection = new Vector3 (Mathf.Cos(turnablePivot.eulerAngles.z * (Mathf.PI/180f)),
-										Mathf.Sin(turnablePivot.eulerAngles.z * (Mathf.PI/180f)),
+		spawnDirection = new Vector3 (Mathf.Cos(turnablePivot.eulerAngles.z * Mathf.Deg2Rad),
+										Mathf.Sin(turnablePivot.eulerAngles.z * Mathf.Deg2Rad),
 										transform.position.z);
 		Vector3 screenCoordinates = Camera.mainCamera.WorldToScreenPoint(transform.position + new Vector3(clickOffset.x,clickOffset.y,transform.position.z));
 		screenPos = new Vector2(screenCoordinates.x,Screen.height-screenCoordinates.y);
@@ -79,7 +79,7 @@ public class LiquidSpawnerScript : MonoBehaviour {
 
 				if (iTween.Count (this.gameObject) > 0) {
 					iTween.Stop (this.gameObject);
-					this.gameObject.transform.localScale = new Vector3 (1, 1, 1);
+					this.gameObject.transform.localScale = Vector3.one;
 					if (!SoundManager2.instance.starFilling) {
 						SoundManager2.instance.StopSquirt ();
 					}
@@ -145,7 +145,7 @@ public class LiquidSpawnerScript : MonoBehaviour {
 						}
 					} else if (blockSpawn || SpawnedWaterParticleCount == startingWaterCapacity) {
 						iTween.Stop (this.gameObject);
-						this.gameObject.transform.localScale = new Vector3 (1, 1, 1);
+						this.gameObject.transform.localScale = Vector3.one;
 						if (!SoundManager2.instance.starFilling) {
 							SoundManager2.instance.StopSquirt ();
 						}
@@ -166,7 +166,7 @@ public class LiquidSpawnerScript : MonoBehaviour {
 			if (!touching)
 				if (iTween.Count (this.gameObject) > 0) {
 					iTween.Stop (this.gameObject);
-					this.gameObject.transform.localScale = new Vector3 (1, 1, 1);
+					this.gameObject.transform.localScale = Vector3.one;
 					if (!SoundManager2.instance.starFilling) {
 						SoundManager2.instance.StopSquirt ();
 					}
@@ -178,7 +178,7 @@ public class LiquidSpawnerScript : MonoBehaviour {
 			{
 				spawnEnabled = false;
 				iTween.Stop (this.gameObject);
-				this.gameObject.transform.localScale = new Vector3 (1, 1, 1);
+				this.gameObject.transform.localScale = Vector3.one;
 				if (!SoundManager2.instance.starFilling) {
 					SoundManager2.instance.StopSquirt ();
 				}

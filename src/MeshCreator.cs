@@ -92,7 +92,7 @@ public class MeshCreator : MonoBehaviour {
 		
 		meshFilter.sharedMesh = mesh;
 		
-		meshRenderer.renderer.material = meshMaterial;
+		meshRenderer.material = meshMaterial;
 		
 		//Parse input vertices into vertices in 3d-space, with every position's z => 0:
 		Vector3[] vertices = new Vector3[input.Length];

@@ -48,8 +48,8 @@ public class PortalScript : LevelObject
 		
 		base.Start();
 		
-		point1Script = base.transform.FindChild("Point1").GetComponent<PortalPointScript>();
-		point2Script = base.transform.FindChild("Point2").GetComponent<PortalPointScript>();
+		point1Script = transform.FindChild("Point1").GetComponent<PortalPointScript>();
+		point2Script = transform.FindChild("Point2").GetComponent<PortalPointScript>();
 		
 		// Reading renderer.material gives each point its own material instance, so the tint does
 		// not spread to other objects that share the material.

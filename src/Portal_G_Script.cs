@@ -47,8 +47,8 @@ public class Portal_G_Script : LevelObject
 		
 		base.Start();
 		
-		point1Script = base.transform.FindChild("Point1").GetComponent<PortalPointScript>();
-		point2Script = base.transform.FindChild("Point2").GetComponent<PortalPointScript>();
+		point1Script = transform.FindChild("Point1").GetComponent<PortalPointScript>();
+		point2Script = transform.FindChild("Point2").GetComponent<PortalPointScript>();
 		
 		// Only the four listed styles set a colour; each case colours both points alike, so the
 		// pair always matches.

@@ -6,13 +6,6 @@ using UnityEngine;
 
 public class RectangleFreeFallScript : LevelObject
 {
-	
-	
-
-	public RectangleFreeFallScript ()
-	{
-	}
-	
 	// Use this for initialization
 	public override void Start () {
 		

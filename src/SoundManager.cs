@@ -30,8 +30,8 @@ public class SoundManager : MonoBehaviour {
 		
 		audio.clip = menuBackgroundMusic;
 		
-		soundEnabled = (PlayerPrefs.GetInt("PopMyBubbles_SoundEnabled", 1) == 1) ? true : false;
-		musicEnabled = (PlayerPrefs.GetInt("PopMyBubbles_MusicEnabled", 1) == 1) ? true : false;
+		soundEnabled = PlayerPrefs.GetInt("PopMyBubbles_SoundEnabled", 1) == 1;
+		musicEnabled = PlayerPrefs.GetInt("PopMyBubbles_MusicEnabled", 1) == 1;
 		
 		if (musicEnabled)
 			audio.Play();

@@ -16,9 +16,9 @@ public class SpriteAnimationScript : MonoBehaviour {
 		uiTexture = GetComponent<UITexture>();
 		
 		if (uiTexture == null)
-			renderer.material.mainTextureScale = new Vector2(1f / (float)horizontalFrameCount, 1f / (float)verticalFrameCount);
+			renderer.material.mainTextureScale = new Vector2(1f / horizontalFrameCount, 1f / verticalFrameCount);
 		else
-			uiTexture.uvRect = new Rect(0.5f, 0.5f, 1f / (float)horizontalFrameCount, 1f / (float)verticalFrameCount);
+			uiTexture.uvRect = new Rect(0.5f, 0.5f, 1f / horizontalFrameCount, 1f / verticalFrameCount);
 		
 		ChangeAnimation(currentAnimationIndex, currentAnimationFrame);
 		

@@ -10,7 +10,7 @@ public class StarScript : LevelObject {
 		set {
 			suckedWaterParticleCount = value;
 			
-			renderer.material.SetFloat("_ProgressY", renderer.bounds.min.y + (float)suckedWaterParticleCount / (float)totalParticleToSuck * renderer.bounds.size.y);
+			renderer.material.SetFloat("_ProgressY", renderer.bounds.min.y + (float)suckedWaterParticleCount / totalParticleToSuck * renderer.bounds.size.y);
 		}
 	}
 	

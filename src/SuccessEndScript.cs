@@ -132,7 +132,7 @@ public class SuccessEndScript : MonoBehaviour {
 		}
 	}
 
-	public enum AnimationStates:int{
+	public enum AnimationStates{
 		Hidden,
 		PanelScale,
 		LeafFill,
