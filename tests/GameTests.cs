@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 12-20 (EmptyGameScene) and the rules they rest on, driven through the host's scene and commands.
+// The game scene (EmptyGameScene) and the rules they rest on, driven through the host's scene and commands.
 public class GameTests : GameTest
 {
     static GameObject[] Lines()
@@ -22,12 +22,12 @@ public class GameTests : GameTest
         return WaterPoolManager.poolWaters.Where(w => w.gameObject.activeSelf).Select(w => w.gameObject.transform.position).ToArray();
     }
 
-    // Job 12: both file versions build the objects, terrain, background, line limit, tools and star limits.
+    // Both file versions build the objects, terrain, background, line limit, tools and star limits.
     [Theory]
     [InlineData(1, 4, "Desert", "Booster,Bubble,Bubble,Laser,Portal,Spike")]
     [InlineData(1, 5, "Snow", "BadBoy,Bubble,CrossJointObstacle,JointObstacle,MotoredCrossJointObstacle,MotoredJointObstacle,Water,Water,Water,Water,Water")]
     [InlineData(2, 1, "Forest", "Bubble")]
-    public void Job12_LevelFileBuildsTheLevel(int package, int level, string set, string objects)
+    public void LevelFileBuildsTheLevel(int package, int level, string set, string objects)
     {
         Level(package, level);
         var built = GameObject.Find("GAME_PANEL").transform.Cast<Transform>().Where(t => t.gameObject.activeSelf)
@@ -48,9 +48,9 @@ public class GameTests : GameTest
         Assert.Equal(75, GameManagerScript.instance.threeStarLimit);
     }
 
-    // Job 12: a level without a file logs "LEVEL NOT FOUND" and builds nothing.
+    // A level without a file logs "LEVEL NOT FOUND" and builds nothing.
     [Fact]
-    public void Job12_MissingLevelIsLogged()
+    public void MissingLevelIsLogged()
     {
         Level(3, 9);
         Assert.Contains("LEVEL NOT FOUND", Printed);
@@ -58,9 +58,9 @@ public class GameTests : GameTest
         Assert.Null(GameObject.Find("LiquidSpawner(Clone)"));
     }
 
-    // Job 13: lines cost their type's multiplier and water rests on them instead of reaching the bubble below.
+    // Lines cost their type's multiplier and water rests on them instead of reaching the bubble below.
     [Fact]
-    public void Job13_DrawnLinesCostTheirTypeAndHoldWater()
+    public void DrawnLinesCostTheirTypeAndHoldWater()
     {
         Level(1, 4);
         LineDrawer drawer = LineDrawer.instance;
@@ -87,9 +87,9 @@ public class GameTests : GameTest
         Assert.True(Reach(-8f, -6f) < 0.5f);
     }
 
-    // Job 14: 1-3 comes with a pre-drawn line; erasing its middle splits it and lets the water through.
+    // 1-3 comes with a pre-drawn line; erasing its middle splits it and lets the water through.
     [Fact]
-    public void Job14_EraserSplitsThePreDrawnLine()
+    public void EraserSplitsThePreDrawnLine()
     {
         Level(1, 3);
         Run("wait 0.1");
@@ -101,9 +101,9 @@ public class GameTests : GameTest
         Assert.True(GameManagerScript.instance.IsGameEnded());
     }
 
-    // Job 15: the tool boxes pick pencil types and the eraser; tools a level does not allow are hidden.
+    // The tool boxes pick pencil types and the eraser; tools a level does not allow are hidden.
     [Fact]
-    public void Job15_ToolsSwitchAndHide()
+    public void ToolsSwitchAndHide()
     {
         Level(1, 1);
         LineDrawer drawer = LineDrawer.instance;
@@ -125,10 +125,10 @@ public class GameTests : GameTest
         Assert.Same(drawer.lineTypes[3], drawer.selectedLineType);
     }
 
-    // Job 16: holding the spawner pours pool water with squirt and spray, up to its capacity; its fill level
+    // Holding the spawner pours pool water with squirt and spray, up to its capacity; its fill level
     // (seen with the host's show) goes down from the top of the filler to its bottom.
     [Fact]
-    public void Job16_SpawnerPoursUpToItsCapacity()
+    public void SpawnerPoursUpToItsCapacity()
     {
         Level(1, 2);
         LiquidSpawnerScript spawner = LiquidSpawnerScript.instance;
@@ -156,9 +156,9 @@ public class GameTests : GameTest
         Assert.InRange(left - spawner.GetLeftWaterCount(), 4, 5);
     }
 
-    // Job 17: water falls and rests on the floor; a drop off the edge dies and its pool slot is reused.
+    // Water falls and rests on the floor; a drop off the edge dies and its pool slot is reused.
     [Fact]
-    public void Job17_WaterFallsRestsDiesAndIsReused()
+    public void WaterFallsRestsDiesAndIsReused()
     {
         Level(1, 2);
         int pool = WaterPoolManager.poolWaters.Count;
@@ -174,9 +174,9 @@ public class GameTests : GameTest
         Assert.True(lost.activeSelf);
     }
 
-    // Job 18: 1-1 won: points by the rules, three stars, success screen, best score, saved, Next offered.
+    // 1-1 won: points by the rules, three stars, success screen, best score, saved, Next offered.
     [Fact]
-    public void Job18_FilledBubbleWinsAndSavesTheScore()
+    public void FilledBubbleWinsAndSavesTheScore()
     {
         Level(1, 1);
         string log = Run("touch 0 7", "wait 2", "release", "wait 5");
@@ -201,9 +201,9 @@ public class GameTests : GameTest
         Assert.Equal(3, saved.starCount);
     }
 
-    // Job 19: a full bad boy (1-5) bursts and the failed screen shows.
+    // A full bad boy (1-5) bursts and the failed screen shows.
     [Fact]
-    public void Job19_FullBadBoyFailsTheLevel()
+    public void FullBadBoyFailsTheLevel()
     {
         Level(1, 5);
         Transform badBoy = GameObject.Find("GAME_PANEL/BadBoy(Clone)").transform;
@@ -219,10 +219,10 @@ public class GameTests : GameTest
         Assert.Null(GameObject.Find("HUD/SuccessEnd"));
     }
 
-    // Job 20: the moving, turning spike kills water. Poured as the README says, the water from the portal's twin
+    // The moving, turning spike kills water. Poured as the README says, the water from the portal's twin
     // falls through the laser: the beam lets it pass while off and kills it while on, and the level is still won.
     [Fact]
-    public void Job20_LaserAndSpikeKillWater()
+    public void LaserAndSpikeKillWater()
     {
         Level(1, 4);
         Transform spike = GameObject.Find("GAME_PANEL/Spike(Clone)").transform;
@@ -250,9 +250,9 @@ public class GameTests : GameTest
         Assert.NotNull(GameObject.Find("HUD/SuccessEnd"));
     }
 
-    // Job 20: the portal moves water to its twin keeping its speed; the booster pushes water along its axis.
+    // The portal moves water to its twin keeping its speed; the booster pushes water along its axis.
     [Fact]
-    public void Job20_PortalAndBoosterMoveWater()
+    public void PortalAndBoosterMoveWater()
     {
         Level(1, 4);
         Transform point1 = GameObject.Find("GAME_PANEL/Portal(Clone)/Point1").transform;
@@ -269,9 +269,9 @@ public class GameTests : GameTest
         Assert.InRange(idle.transform.position.x, -6.2f, -5.8f);
     }
 
-    // Job 20: joints turn when water hits them, motored joints turn by themselves, all about their pivots.
+    // Joints turn when water hits them, motored joints turn by themselves, all about their pivots.
     [Fact]
-    public void Job20_JointsTurn()
+    public void JointsTurn()
     {
         Level(1, 5);
         string[] names = { "JointObstacle", "CrossJointObstacle", "MotoredJointObstacle", "MotoredCrossJointObstacle" };

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// Jobs 1-11 (menu and loading screen) and the unlocking rules they rest on.
+// The menu and loading screen, and the unlocking rules they rest on.
 public class MenuTests : GameTest
 {
     const string Packages = "MenuGUI/PackageSelectionPanel/Packages";
@@ -69,8 +69,8 @@ public class MenuTests : GameTest
         return ToPackage(package);
     }
 
-    [Fact] // Job 1
-    public void Job01_StartFadesToPackageSelection()
+    [Fact]
+    public void StartFadesToPackageSelection()
     {
         Menu();
         Run("send MenuGUI StartOnClick", "wait 0.15");
@@ -82,8 +82,8 @@ public class MenuTests : GameTest
         Assert.True(Active("MenuGUI/PackageSelectionPanel"));
     }
 
-    [Fact] // Job 2
-    public void Job02_AboutAndWarningOpenAndClose()
+    [Fact]
+    public void AboutAndWarningOpenAndClose()
     {
         Menu();
         Run("send MenuGUI AboutOnClick");
@@ -97,14 +97,14 @@ public class MenuTests : GameTest
         Assert.False(Active("MenuGUI/WarningPanel"));
     }
 
-    [Theory] // Job 3: each language has its own handler and its own box checked on reopening
+    [Theory] // Each language has its own handler and its own box checked on reopening
     [InlineData(Languages.ActiveLanguage.English, "Play")]
     [InlineData(Languages.ActiveLanguage.Turkish, "Oyna")]
     [InlineData(Languages.ActiveLanguage.French, "Jouer")]
     [InlineData(Languages.ActiveLanguage.Spanish, "Jugar")]
     [InlineData(Languages.ActiveLanguage.Italian, "Gioca")]
     [InlineData(Languages.ActiveLanguage.German, "Spielen")]
-    public void Job03_SettingsPickLanguage(Languages.ActiveLanguage language, string start)
+    public void SettingsPickLanguage(Languages.ActiveLanguage language, string start)
     {
         Languages.activeLanguage = (Languages.ActiveLanguage)(((int)language + 1) % 6);
         Menu();
@@ -118,8 +118,8 @@ public class MenuTests : GameTest
         }
     }
 
-    [Fact] // Job 3
-    public void Job03_SettingsSoundAndMusicKept()
+    [Fact]
+    public void SettingsSoundAndMusicKept()
     {
         Menu();
         string log = Run("send MenuGUI SettingsOnClick", "check MenuGUI/SettingsPanel/Sound false", "check MenuGUI/SettingsPanel/Music false");
@@ -137,8 +137,8 @@ public class MenuTests : GameTest
         Assert.False(Get<UICheckbox>("MenuGUI/SettingsPanel/Music").isChecked);
     }
 
-    [Fact] // Job 4
-    public void Job04_ShopBuyAndRestoreLeaveLevelsLocked()
+    [Fact]
+    public void ShopBuyAndRestoreLeaveLevelsLocked()
     {
         Menu();
         string log = Run("send MenuGUI ShopOnClick", "send MenuGUI BuyUnlockAllLevels", "send MenuGUI RestoreUnlockAllLevels");
@@ -155,15 +155,15 @@ public class MenuTests : GameTest
         Assert.False(Open(1, 2));
     }
 
-    [Fact] // Job 5
-    public void Job05_GameCenterShowsLeaderboard()
+    [Fact]
+    public void GameCenterShowsLeaderboard()
     {
         Menu();
         Assert.Contains("GameCenter: ShowLeaderboard", Run("send MenuGUI GameCenterOnClick"));
     }
 
-    [Fact] // Job 6
-    public void Job06_PackagesShowStarsLocksAndLeadToLevels()
+    [Fact]
+    public void PackagesShowStarsLocksAndLeadToLevels()
     {
         Save("1/1:3 1/2:1");
         Menu();
@@ -183,8 +183,8 @@ public class MenuTests : GameTest
         Assert.Contains("AdMob: hide", log);
     }
 
-    [Fact] // Job 7
-    public void Job07_LevelButtonsShowProgressAndLeadToLoading()
+    [Fact]
+    public void LevelButtonsShowProgressAndLeadToLoading()
     {
         Save("1/1:2");
         OpenPackage(1);
@@ -206,8 +206,8 @@ public class MenuTests : GameTest
         Assert.Equal(2, GameManagerScript.levelIndexToLoad);
     }
 
-    [Fact] // Job 8
-    public void Job08_StoryScrollsStopsClosesAndReopens()
+    [Fact]
+    public void StoryScrollsStopsClosesAndReopens()
     {
         OpenPackage(1);
         Transform story = Get<Transform>(Levels + "/Story_1");
@@ -227,8 +227,8 @@ public class MenuTests : GameTest
         Assert.False(Active(Levels + "/Story_1"));
     }
 
-    [Fact] // Job 9
-    public void Job09_BackButtons()
+    [Fact]
+    public void BackButtons()
     {
         OpenPackage(1);
         Run("send MenuGUI LevelBackOnClick", "wait 0.5");
@@ -239,8 +239,8 @@ public class MenuTests : GameTest
         Assert.True(Active("MenuGUI/StartPanel"));
     }
 
-    [Fact] // Job 9
-    public void Job09_ReturnFromGameOpensItsPackageWithScore()
+    [Fact]
+    public void ReturnFromGameOpensItsPackageWithScore()
     {
         Level(1, 1);
         UserDataManager.userData.levelUserDatas.Add(new LevelUserData { packageIndex = 1, levelIndex = 1, starCount = 2, highScore = 1500 });
@@ -257,8 +257,8 @@ public class MenuTests : GameTest
         Assert.True(Open(1, 2));
     }
 
-    [Fact] // Job 10
-    public void Job10_DraggedPanelsSnap()
+    [Fact]
+    public void DraggedPanelsSnap()
     {
         Menu();
         Run("send MenuGUI StartOnClick", "wait 0.5", "drag " + Packages + " -300 0", "wait 1");
@@ -276,8 +276,8 @@ public class MenuTests : GameTest
         Assert.Equal(0f, Get<Transform>(package).localPosition.x, 2);
     }
 
-    [Fact] // Job 11
-    public void Job11_LoadingShowsBackgroundAndDotsThenGame()
+    [Fact]
+    public void LoadingShowsBackgroundAndDotsThenGame()
     {
         Save("1/1:3");
         OpenPackage(2);

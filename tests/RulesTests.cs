@@ -5,7 +5,8 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// Jobs 21-28 and the scoring, level reading and saved data rules they rest on.
+// Star bars, tutorials, tilt, in-game buttons, sounds, effects, saved progress and reset, and the
+// scoring, level reading and saved data rules they rest on.
 public class RulesTests : GameTest
 {
     static T[] All<T>() where T : Object
@@ -38,7 +39,6 @@ public class RulesTests : GameTest
         }
     }
 
-    // Job 21
     [Fact]
     public void StarBarsFollowTheScore()
     {
@@ -51,7 +51,6 @@ public class RulesTests : GameTest
         Assert.True(Fill(3) < drawn);
     }
 
-    // Job 22
     [Theory]
     [InlineData(1, "Tutorial_WaterSpawn(Clone)", null)]
     [InlineData(2, "Tutorial_LineDraw(Clone)", "PencilCaption")]
@@ -73,8 +72,8 @@ public class RulesTests : GameTest
         }
     }
 
-    // Job 23; other packages keep gravity down whatever the tilt. Water at rest sleeps in package 1; in package 4
-    // resting water is kept awake and a tilt moves it.
+    // In package 4 gravity follows the tilt; other packages keep it down whatever the tilt. Water at
+    // rest sleeps in package 1; in package 4 resting water is kept awake and a tilt moves it.
     [Theory]
     [InlineData(4, 9.8f, 0f)]
     [InlineData(1, 0f, -9.8f)]
@@ -91,7 +90,7 @@ public class RulesTests : GameTest
         Assert.Equal(gx > 0, water.transform.position.x > x + 1f);
     }
 
-    // Job 24: in-game and end screen buttons (in-game ones do nothing once won).
+    // In-game and end screen buttons (in-game ones do nothing once won).
     [Theory]
     [InlineData(false, false, "ReplayInGameButtonClick", "LoadingScene", 1, false)]
     [InlineData(false, false, "BackToMenuInGameButtonClick", "MenuScene", 1, true)]
@@ -117,7 +116,6 @@ public class RulesTests : GameTest
         Assert.Equal(ad, printed.Contains("AdMob: show"));
     }
 
-    // Job 25
     [Fact]
     public void SoundsPlayAsEventsHappen()
     {
@@ -148,7 +146,6 @@ public class RulesTests : GameTest
         Assert.Contains("SoundManager: play BadBoyPop", badBoy);
     }
 
-    // Job 26
     [Fact]
     public void EffectsDoTheirThing()
     {
@@ -191,7 +188,6 @@ public class RulesTests : GameTest
 
     }
 
-    // Job 27
     [Fact]
     public void ProgressIsSavedBetweenRuns()
     {
@@ -210,7 +206,6 @@ public class RulesTests : GameTest
         Assert.True(first > 0 && second > 0);
     }
 
-    // Job 28
     [Fact]
     public void ResetPutsObjectsBackAndRemovesLines()
     {
