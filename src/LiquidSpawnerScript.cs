@@ -249,8 +249,8 @@ public class LiquidSpawnerScript : MonoBehaviour {
 	void OnDrawGizmos () {
 		Vector3 pos = Camera.mainCamera.WorldToScreenPoint(transform.position);
 		pos = new Vector3 (pos.x + clickRadius / 2f,pos.y,pos.z);
-		Vector3 test = Camera.mainCamera.ScreenToWorldPoint(pos);
-		Gizmos.DrawWireSphere(transform.position + new Vector3(clickOffset.x,clickOffset.y,transform.position.z), Mathf.Abs (transform.position.x - test.x));
+		Vector3 radiusEdge = Camera.mainCamera.ScreenToWorldPoint(pos);
+		Gizmos.DrawWireSphere(transform.position + new Vector3(clickOffset.x,clickOffset.y,transform.position.z), Mathf.Abs (transform.position.x - radiusEdge.x));
 	}
 	
 	public void SetWaterCapacity (int waterCapacity) {

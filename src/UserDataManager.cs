@@ -72,9 +72,9 @@ public class UserDataManager : MonoBehaviour {
 			
 			short dummy = binaryReader.ReadInt16();
 			
-			int userDatacount = binaryReader.ReadInt32();
+			int levelUserDataCount = binaryReader.ReadInt32();
 			
-			for (int i = 0; i < userDatacount; i++) {
+			for (int i = 0; i < levelUserDataCount; i++) {
 				LevelUserData levelUserData = new LevelUserData();
 				levelUserData.packageIndex = binaryReader.ReadInt32();
 				levelUserData.levelIndex = binaryReader.ReadInt32();
